@@ -1,5 +1,4 @@
 using System.Windows;
-using ARSS.Logger;
 using ARSS.Client;
 using System;
 using System.Security;
@@ -10,7 +9,8 @@ namespace ARSS
     {
         public App()
         {
-
+            // MainWindow is created below and needs the theme resources loaded now.
+            InitializeComponent();
             Current.Exit += new ExitEventHandler(Current_Exit);
             // Closing windows never ends the process; Core.IsAlive=false or an init failure calls
             // Shutdown.

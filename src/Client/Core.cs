@@ -1,6 +1,5 @@
 using System;
 using ARSS.Components;
-using ARSS.Logger;
 using ARSS.Visual;
 using System.Xml.Linq;
 using System.IO;
@@ -207,6 +206,7 @@ namespace ARSS.Client
         public void StopPresentation()
         {
             AREngine.Destroy((Coordinator)this);
+            visualEngine.StopPresentation();
             
             cameraEngine.StopCapture();
             

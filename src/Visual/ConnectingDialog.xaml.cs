@@ -82,10 +82,8 @@ namespace ARSS.Visual
                 // required.
                 Core.Instance.MyData.SendData(msName.GetBuffer(), 8 + byteName.Length);
 
-                Core.Instance.MyData.ReceiveData();
-                // The handler is added after ReceiveData starts, so data arriving immediately
-                // could be raised before anyone is subscribed.
                 Core.Instance.MyData.DataReceived += new ClientData.DataReceivedHandler(OnDataReceived);
+                Core.Instance.MyData.ReceiveData();
             }
             else
             {

@@ -1,4 +1,3 @@
-using ARSS.Logger;
 using ARSS.Client;
 using System.Windows;
 using ARSS.Components;
