@@ -13,7 +13,7 @@ namespace ARSS.Stubs.Components
 {
     public class StubTracker : ARCom
     {
-        Matrix3D board;
+        ARMarker boardMarker;
         ArrayList hands = new ArrayList();
         DateTime startTime;
 
@@ -30,9 +30,12 @@ namespace ARSS.Stubs.Components
                                                    0, 0, near * far / (near - far), 0 });
 
             // The board tilted away like a table, 600 units in front of the camera.
-            board = new Matrix3D();
+            Matrix3D board = new Matrix3D();
             board.Rotate(new Quaternion(new Vector3D(1, 0, 0), -60));
             board.Translate(new Vector3D(0, 0, -600));
+            boardMarker = new ARMarker();
+            boardMarker.ID = -1;
+            boardMarker.TransMatrix = MatrixUtil.GetMatrixFromWPF(board);
 
             hands.Clear();
             foreach (string line in File.ReadAllLines(actionsPath))
@@ -60,9 +63,6 @@ namespace ARSS.Stubs.Components
         protected void OnCameraUpdate(byte[] buffer)
         {
             ArrayList markers = new ArrayList();
-            ARMarker boardMarker = new ARMarker();
-            boardMarker.ID = -1;
-            boardMarker.TransMatrix = MatrixUtil.GetMatrixFromWPF(board);
             markers.Add(boardMarker);
             if ((DateTime.Now - startTime).TotalSeconds % 15 >= 5)
             {
