@@ -197,9 +197,9 @@ namespace ARSS.Client
             catch (Exception e)
             {
                 Logger.Instance.Log("StartPresentation() failed. Reason: " + e.Message);
-                // On failure the state is still set to emMAIN, so the presentation window is
-                // shown.
-                CurrentState = emSTATE.emMAIN;
+                // On failure the connection is dropped, so the presentation window closes and
+                // the main window returns with capture and tracking stopped.
+                MyData.Disconnect();
             }
         }
 

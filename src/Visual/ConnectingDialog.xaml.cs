@@ -28,7 +28,9 @@ namespace ARSS.Visual
         void ConnectingDialog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Core.Instance.MyData.ClientDisconnected -= new ClientData.ClientDisconnectedHandler(OnClientDisconnected);
-            
+            Core.Instance.MyData.DataReceived -= new ClientData.DataReceivedHandler(OnDataReceived);
+            // Only a started session keeps the connection; the window's X closes it like Cancel.
+            if (this.DialogResult != true) Core.Instance.MyData.TCPSocket.Close();
         }
         
         /// <summary>
@@ -47,7 +49,8 @@ namespace ARSS.Visual
             // Throws FormatException for an invalid address; ServerIPAddress must be set before
             // Show.
             socketArgs.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(ServerIPAddress), ServerPort);
-            Core.Instance.MyData.TCPSocket.ConnectAsync(socketArgs);
+            // False means the connect completed at once and Completed is not raised.
+            if (!Core.Instance.MyData.TCPSocket.ConnectAsync(socketArgs)) Connected(Core.Instance.MyData.TCPSocket, socketArgs);
 
             Core.Instance.MyData.ClientDisconnected += new ClientData.ClientDisconnectedHandler(OnClientDisconnected);
             

@@ -25,10 +25,15 @@ namespace ARSS.Visual
         private int currentAnimationFrame;
         private double animationTimeElapsed;
         private ArrayList currentAnimationSet;
+        private DispatcherTimer animationTimer;
 
         public PresentWindow()
         {
             InitializeComponent();
+            // Ticks on the UI thread, which owns the scene nodes; one timer serves every animation.
+            animationTimer = new DispatcherTimer();
+            animationTimer.Interval = TimeSpan.FromMilliseconds(50);
+            animationTimer.Tick += new EventHandler(animationTimer_Elapsed);
             this.Loaded += new RoutedEventHandler(PresentWindow_Loaded);
             this.Closing += new System.ComponentModel.CancelEventHandler(PresentWindow_Closing);
 
@@ -80,6 +85,9 @@ namespace ARSS.Visual
                         packet.Read(locker, 0, nameLen);
 
                         SceneNode moving = FindSceneNode(Encoding.UTF8.GetString(name), ARSS.Client.Core.Instance.SceneData.Root);
+                        // A node held by a local marker is not under the root, and an unknown name
+                        // finds nothing; the packet is dropped.
+                        if (moving == null) break;
 
                         // A non-empty Locker keeps local hand markers from grabbing this node.
                         moving.Locker = Encoding.UTF8.GetString(locker);
@@ -97,7 +105,7 @@ namespace ARSS.Visual
                         // back under the root. The return skips the plain Locker reset below.
                         foreach (ActionMarker a in actions.Values)
                         {
-                            if (a.LockedNode != null)
+                            if (a.IsUsing && a.LockedNode != null)
                             {
                                 if (a.LockedNode.Name.CompareTo(objName) == 0)
                                 {
@@ -110,6 +118,7 @@ namespace ARSS.Visual
 
 
                         SceneNode moving = FindSceneNode(Encoding.UTF8.GetString(name), ARSS.Client.Core.Instance.SceneData.Root);
+                        if (moving == null) break;
 
 
                         moving.Locker = "";
@@ -135,6 +144,7 @@ namespace ARSS.Visual
                         }
 
                         SceneNode moving = FindSceneNode(Encoding.UTF8.GetString(name), ARSS.Client.Core.Instance.SceneData.Root);
+                        if (moving == null) break;
 
                         moving.TransformMatrix = MatrixUtil.GetWPFMatrix(matrix);
                         break;
@@ -233,10 +243,10 @@ namespace ARSS.Visual
             }
 
             // Models and actions are set up before the presentation starts, because OnARUpdate and
-            // GetCollision read them.
-            ARSS.Client.Core.Instance.StartPresentation();
-
+            // GetCollision read them. A failed start disconnects, which closes this window.
             ARSS.Client.Core.Instance.MyData.ClientDisconnected += new ClientData.ClientDisconnectedHandler(OnDisconnectedFromServer);
+
+            ARSS.Client.Core.Instance.StartPresentation();
         }
 
         protected void OnDisconnectedFromServer(ClientData sender)
@@ -255,6 +265,7 @@ namespace ARSS.Visual
             // Detached before disconnecting, so a later disconnect does not reach this closing
             // window.
             ARSS.Client.Core.Instance.MyData.ClientDisconnected -= new ClientData.ClientDisconnectedHandler(OnDisconnectedFromServer);
+            ARSS.Client.Core.Instance.MyData.DataReceived -= new ClientData.DataReceivedHandler(OnDataReceived);
 
             ModelContainer = null;
             if (ARSS.Client.Core.Instance.MyData.TCPSocket.Connected)
@@ -375,9 +386,8 @@ namespace ARSS.Visual
                 }
 
                 
-                // No field holds the timer. Its handler reaches it through sender to stop it.
-                System.Timers.Timer animationTimer = new System.Timers.Timer(50);
-                animationTimer.Elapsed += new ElapsedEventHandler(animationTimer_Elapsed);
+                // A running animation gives way to the new one.
+                animationTimer.Stop();
                 animationTimer.Start();
                 
             }
@@ -390,7 +400,7 @@ namespace ARSS.Visual
         /// <summary>
         /// Advances by wall-clock time since the previous tick and moves at most one key per tick.
         /// </summary>
-        protected void animationTimer_Elapsed(object sender, ElapsedEventArgs e)
+        protected void animationTimer_Elapsed(object sender, EventArgs e)
         {
             // Any exception below stops the timer.
             try
@@ -415,7 +425,7 @@ namespace ARSS.Visual
                     if (currentAnimationFrame >= currentAnimationSet.Count - 1)
                     {
                         animationEnd = true;
-                        (sender as System.Timers.Timer).Stop();
+                        (sender as DispatcherTimer).Stop();
                         Logger.Instance.Log("Animation stopped.");
                     }
                 }
@@ -468,7 +478,7 @@ namespace ARSS.Visual
             }
             catch (Exception)
             {
-                (sender as System.Timers.Timer).Stop();
+                (sender as DispatcherTimer).Stop();
                 Logger.Instance.Log("Animation stopped.");
             }
         }
@@ -496,6 +506,7 @@ namespace ARSS.Visual
                     Graphics g = Graphics.FromHwnd(IntPtr.Zero);
 
                     BitmapSource videoSource = BitmapSource.Create(info.Width, info.Height, g.DpiX, g.DpiY, pxf, null, buffer, info.Stride);
+                    g.Dispose();
 
                     VideoBrush.ImageSource = videoSource;
 
