@@ -86,7 +86,7 @@ namespace ARSS.Common
 
                 // Lock packet: int32 5, then the length-prefixed UTF-8 node name, then this
                 // client's name, all in machine byte order.
-                packet.Write(BitConverter.GetBytes(5), 0, 4);
+                packet.Write(BitConverter.GetBytes((int)NetworkActionCodesEnum.LockNode), 0, 4);
                 byte[] nameBytes = Encoding.UTF8.GetBytes(lockedNode.Name);
                 packet.Write(BitConverter.GetBytes(nameBytes.Length), 0, 4);
                 packet.Write(nameBytes, 0, nameBytes.Length);
@@ -120,7 +120,7 @@ namespace ARSS.Common
             MemoryStream packet = new MemoryStream();
             // Release packet: int32 6 and the length-prefixed node name. Receivers clear the
             // node's Locker.
-            packet.Write(BitConverter.GetBytes(6), 0, 4);
+            packet.Write(BitConverter.GetBytes((int)NetworkActionCodesEnum.ReleaseNode), 0, 4);
             byte[] nameBytes = Encoding.UTF8.GetBytes(lockedNode.Name);
             packet.Write(BitConverter.GetBytes(nameBytes.Length), 0, 4);
             packet.Write(nameBytes, 0, nameBytes.Length);

@@ -54,10 +54,10 @@ namespace ARSS.Visual
             int msgType = 0;
             msgType = BitConverter.ToInt32(intBuffer, 0);
 
-            switch (msgType)
+            switch ((NetworkActionCodesEnum)msgType)
             {// Start animation.
 
-                case 4:
+                case NetworkActionCodesEnum.SetSceneAnimation:
                     {
                         packet.Read(intBuffer, 0, 4);
                         int nameLen = BitConverter.ToInt32(intBuffer, 0);
@@ -70,7 +70,7 @@ namespace ARSS.Visual
 
                         break;
                     }
-                case 5:
+                case NetworkActionCodesEnum.LockNode:
                     {
                         packet.Read(intBuffer, 0, 4);
                         int nameLen = BitConverter.ToInt32(intBuffer, 0);
@@ -93,7 +93,7 @@ namespace ARSS.Visual
                         moving.Locker = Encoding.UTF8.GetString(locker);
                         break;
                     }
-                case 6:
+                case NetworkActionCodesEnum.ReleaseNode:
                     {
                         packet.Read(intBuffer, 0, 4);
                         int nameLen = BitConverter.ToInt32(intBuffer, 0);
@@ -124,7 +124,7 @@ namespace ARSS.Visual
                         moving.Locker = "";
                         break;
                     }
-                case 7:
+                case NetworkActionCodesEnum.UpdateMatrix:
                     {//Matrix transform for 3D model
                         packet.Read(intBuffer, 0, 4);
                         int nameLen = BitConverter.ToInt32(intBuffer, 0);
@@ -335,7 +335,7 @@ namespace ARSS.Visual
             double[] matrixArray = MatrixUtil.GetMatrixFromWPF(matrix);
 
             MemoryStream data = new MemoryStream();
-            data.Write(BitConverter.GetBytes(7), 0, 4);
+            data.Write(BitConverter.GetBytes((int)NetworkActionCodesEnum.UpdateMatrix), 0, 4);
             byte[] nameData = Encoding.UTF8.GetBytes(sceneNode.Name);
             data.Write(BitConverter.GetBytes(nameData.Length), 0, 4);
             data.Write(nameData, 0, nameData.Length);
