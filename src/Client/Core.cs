@@ -139,13 +139,13 @@ namespace ARSS.Client
             string arPath = settings.Element("AR").Value;
             string camPath = settings.Element("Cam").Value;
 
-            Assembly arAsm = null;
-            Type[] arTypes = null;
+            Assembly pluginAsm = null;
+            Type[] pluginTypes = null;
             try
             {    
-                arAsm = Assembly.LoadFile(rootDir + @"\" + arPath);
-                arTypes = arAsm.GetTypes();
-                foreach (Type type in arTypes)
+                pluginAsm = Assembly.LoadFile(rootDir + @"\" + arPath);
+                pluginTypes = pluginAsm.GetTypes();
+                foreach (Type type in pluginTypes)
                 {
                     // Only direct subclasses match; if several exist, the last one found wins.
                     // Load failure keeps the existing instance.
@@ -164,9 +164,9 @@ namespace ARSS.Client
             cameraEngine = new CamCom();
             try
             {
-                arAsm = Assembly.LoadFile(rootDir + @"\" + camPath);
-                arTypes = arAsm.GetTypes();
-                foreach (Type type in arTypes)
+                pluginAsm = Assembly.LoadFile(rootDir + @"\" + camPath);
+                pluginTypes = pluginAsm.GetTypes();
+                foreach (Type type in pluginTypes)
                 {
                     if (type.BaseType == typeof(CamCom))
                     {

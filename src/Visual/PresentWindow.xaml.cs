@@ -33,7 +33,7 @@ namespace ARSS.Visual
             // Ticks on the UI thread, which owns the scene nodes; one timer serves every animation.
             animationTimer = new DispatcherTimer();
             animationTimer.Interval = TimeSpan.FromMilliseconds(50);
-            animationTimer.Tick += new EventHandler(animationTimer_Elapsed);
+            animationTimer.Tick += new EventHandler(animationTimer_Tick);
             this.Loaded += new RoutedEventHandler(PresentWindow_Loaded);
             this.Closing += new System.ComponentModel.CancelEventHandler(PresentWindow_Closing);
 
@@ -133,7 +133,7 @@ namespace ARSS.Visual
                         packet.Read(name, 0, nameLen);
 
                         // Sixteen 8-byte doubles, in the order MatrixUtil.GetMatrixFromWPF gives
-                        // them in SyncrhonizeNodeMatrix.
+                        // them in SynchronizeNodeMatrix.
                         double[] matrix = new double[16];
                         byte[] buffer = new byte[8];
 
@@ -326,7 +326,7 @@ namespace ARSS.Visual
         /// its own view of the board. Layout: int32 7, the length-prefixed UTF-8 name, then 16
         /// doubles.
         /// </summary>
-        protected void SyncrhonizeNodeMatrix(SceneNode sceneNode)
+        protected void SynchronizeNodeMatrix(SceneNode sceneNode)
         {
             Matrix3D matrix1 = Client.Core.Instance.SceneData.Root.Model3D.Transform.Value;
             matrix1.Invert();
@@ -400,7 +400,7 @@ namespace ARSS.Visual
         /// <summary>
         /// Advances by wall-clock time since the previous tick and moves at most one key per tick.
         /// </summary>
-        protected void animationTimer_Elapsed(object sender, EventArgs e)
+        protected void animationTimer_Tick(object sender, EventArgs e)
         {
             // Any exception below stops the timer.
             try
@@ -559,7 +559,7 @@ namespace ARSS.Visual
                             if  (!am.IsUsing && !am.IsDetected) am.startCountDown();
                             else
                             {
-                                if (am.IsUsing) this.SyncrhonizeNodeMatrix(am.LockedNode);
+                                if (am.IsUsing) this.SynchronizeNodeMatrix(am.LockedNode);
                             }
                             am.IsDetected = true;
                         }
@@ -636,16 +636,16 @@ namespace ARSS.Visual
 
                 // The threshold is 10 plus the Scale.X of the node and of every ancestor. Example:
                 // scale 5 under a root with scale 2 gives 17.
-                double treshold = 10.0;
+                double threshold = 10.0;
 
                 SceneNode sn = ret;
                 do
                 {
-                    treshold += sn.Scale.X;
+                    threshold += sn.Scale.X;
                     sn = sn.ParentNode;
                 } while (sn != null);
 
-                if (minDistance > treshold) ret = null;
+                if (minDistance > threshold) ret = null;
             }
             catch (Exception)
             {
