@@ -191,7 +191,7 @@ namespace ARSS.Client
                 cameraEngine.Init(screenWidth, screenHeight, cameraFrameRate);
                 visualEngine.StartPresentation();
                 AREngine.Init(GetCamVideoInfo().Width, GetCamVideoInfo().Height,
-                    SceneData.BoardPath, SceneData.ActionsPath, (Coordinator)this, GetCamVideoInfo());
+                    SceneData.BoardPath, SceneData.ActionsPath, this, GetCamVideoInfo());
                 cameraEngine.StartCapture();
             }
             catch (Exception e)
@@ -205,7 +205,7 @@ namespace ARSS.Client
 
         public void StopPresentation()
         {
-            AREngine.Destroy((Coordinator)this);
+            AREngine.Destroy(this);
             visualEngine.StopPresentation();
             
             cameraEngine.StopCapture();

@@ -46,8 +46,7 @@ namespace ARSS.Common
         protected void countdownTimer_Tick(object sender, EventArgs e)
         {
             Counter++;
-            SceneNode node = null;
-            node = ARSS.Client.Core.Instance.GetCollision(MatrixUtil.GetMatrixFromWPF(SNode.Model3D.Transform.Value));
+            SceneNode node = ARSS.Client.Core.Instance.GetCollision(MatrixUtil.GetMatrixFromWPF(SNode.Model3D.Transform.Value));
 
             if (node == null) return;
             // A non-empty Locker means another participant holds the node, so it cannot be
@@ -106,11 +105,6 @@ namespace ARSS.Common
         {
             countdownTimer.Start();
             
-        }
-
-        private void countdown_Elapsed(object sender, ElapsedEventArgs e)
-        {
-
         }
 
         public void release()

@@ -23,8 +23,7 @@ namespace ARSS.Visual
         protected void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
 
-            Core thisInstance = Core.Instance;
-            string[] devicesName = thisInstance.GetCamDevicesName();
+            string[] devicesName = Core.Instance.GetCamDevicesName();
 
             foreach (string nameStr in devicesName)
             {

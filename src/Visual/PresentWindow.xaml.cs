@@ -51,8 +51,7 @@ namespace ARSS.Visual
             byte[] intBuffer = new byte[4];
             packet.Read(intBuffer, 0, 4);
             // Packet read from base 0;
-            int msgType = 0;
-            msgType = BitConverter.ToInt32(intBuffer, 0);
+            int msgType = BitConverter.ToInt32(intBuffer, 0);
 
             switch ((NetworkActionCodesEnum)msgType)
             {// Start animation.
@@ -117,7 +116,7 @@ namespace ARSS.Visual
                         }
 
 
-                        SceneNode moving = FindSceneNode(Encoding.UTF8.GetString(name), ARSS.Client.Core.Instance.SceneData.Root);
+                        SceneNode moving = FindSceneNode(objName, ARSS.Client.Core.Instance.SceneData.Root);
                         if (moving == null) break;
 
 
@@ -425,7 +424,7 @@ namespace ARSS.Visual
                     if (currentAnimationFrame >= currentAnimationSet.Count - 1)
                     {
                         animationEnd = true;
-                        (sender as DispatcherTimer).Stop();
+                        animationTimer.Stop();
                         Logger.Instance.Log("Animation stopped.");
                     }
                 }
@@ -438,10 +437,9 @@ namespace ARSS.Visual
                 // to 10, and 0.5 s elapsed give 0.25, so x = 2.5. TSec must strictly increase,
                 // because equal times divide by zero.
                 double interpolate = (animationTimeElapsed - currentKey.TSec) / (nextKey.TSec - currentKey.TSec);
-                int i       = 0;
                 // Nodes of consecutive keys are paired by index, so every key must list the same
                 // targets in the same order.
-                for (i = 0; i < currentKey.Nodes.Count; i++)
+                for (int i = 0; i < currentKey.Nodes.Count; i++)
                 {
                     AnimationNode next = (AnimationNode)nextKey.Nodes[i];
                     AnimationNode current = (AnimationNode)currentKey.Nodes[i];
@@ -478,7 +476,7 @@ namespace ARSS.Visual
             }
             catch (Exception)
             {
-                (sender as DispatcherTimer).Stop();
+                animationTimer.Stop();
                 Logger.Instance.Log("Animation stopped.");
             }
         }
