@@ -72,14 +72,14 @@ namespace ARSS.Common
                 // Node transform times inverse marker transform gives the node's matrix relative
                 // to the marker. Zeroing the offset puts the node at the marker's origin and keeps
                 // its relative rotation and scale.
-                Matrix3D matrix1 = LockedNode.Model3D.Transform.Value;
-                Matrix3D matrix2 = SNode.Model3D.Transform.Value;
-                matrix2.Invert();
-                matrix1 = Matrix3D.Multiply(matrix1, matrix2);
-                matrix1.OffsetX = 0;
-                matrix1.OffsetY = 0;
-                matrix1.OffsetZ = 0;
-                lockedNode.TransformMatrix = matrix1;
+                Matrix3D nodeMatrix = LockedNode.Model3D.Transform.Value;
+                Matrix3D markerInverse = SNode.Model3D.Transform.Value;
+                markerInverse.Invert();
+                nodeMatrix = Matrix3D.Multiply(nodeMatrix, markerInverse);
+                nodeMatrix.OffsetX = 0;
+                nodeMatrix.OffsetY = 0;
+                nodeMatrix.OffsetZ = 0;
+                lockedNode.TransformMatrix = nodeMatrix;
 
                 MemoryStream packet = new MemoryStream();
 

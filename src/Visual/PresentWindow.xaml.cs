@@ -307,10 +307,10 @@ namespace ARSS.Visual
             rootSceneNode.Children.Add(lockedNode);
             
             // ParentNode is already the root here, so this is the root's world transform.
-            Matrix3D matrix1 = lockedNode.ParentNode.Model3D.Transform.Value;
-            matrix1.Invert();
-            Matrix3D matrix2 = lockedNode.Model3D.Transform.Value;
-            Matrix3D matrix = Matrix3D.Multiply(matrix2, matrix1);
+            Matrix3D rootInverse = lockedNode.ParentNode.Model3D.Transform.Value;
+            rootInverse.Invert();
+            Matrix3D nodeMatrix = lockedNode.Model3D.Transform.Value;
+            Matrix3D matrix = Matrix3D.Multiply(nodeMatrix, rootInverse);
             lockedNode.TransformMatrix = matrix;
             HideModel(am.SNode.Model3D);
             am.release();
@@ -327,10 +327,10 @@ namespace ARSS.Visual
         /// </summary>
         protected void SynchronizeNodeMatrix(SceneNode sceneNode)
         {
-            Matrix3D matrix1 = Client.Core.Instance.SceneData.Root.Model3D.Transform.Value;
-            matrix1.Invert();
-            Matrix3D matrix2 = sceneNode.Model3D.Transform.Value;
-            Matrix3D matrix = Matrix3D.Multiply(matrix2, matrix1);
+            Matrix3D rootInverse = Client.Core.Instance.SceneData.Root.Model3D.Transform.Value;
+            rootInverse.Invert();
+            Matrix3D nodeMatrix = sceneNode.Model3D.Transform.Value;
+            Matrix3D matrix = Matrix3D.Multiply(nodeMatrix, rootInverse);
             double[] matrixArray = MatrixUtil.GetMatrixFromWPF(matrix);
 
             MemoryStream data = new MemoryStream();
